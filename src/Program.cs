@@ -25,6 +25,16 @@ namespace BreezeMeasurement
         [STAThread]
         static void Main(string[] args)
         {
+            if (args.ToList().FirstOrDefault(a=>a.StartsWith("/s") || a.StartsWith("/S")) != null)
+            {
+                RunServer(args);
+                return;
+            }
+            if (args.ToList().FirstOrDefault(a=>a.StartsWith("/t") || a.StartsWith("/T")) != null)
+            {
+                TestProgram.Run();
+                return;
+            }
             // A fixed seed fills every frame with the same values on each run, so timings stay
             // comparable between runs.
             Random r = new Random(0);
